@@ -19,7 +19,7 @@ public static class Program
             }
             Console.WriteLine("Fecha del servidor: " + appServer.BuscarFechaServidor());
             appServer.EjecutarSQL(new object[] { args[4] }, out object resultado, out error);
-            Console.WriteLine("SQL: " + ((object[])resultado)[0] + error);
+            Console.WriteLine("SQL: " + string.Join(", ", (object[])resultado) + error);
             object parametros = DBNull.Value, owner = "";
             var registros = appServer.AS_GetRecords("Consulta", -1, out int cantidad, 0, args[4], ref parametros, ref owner);
             Console.WriteLine("Registros (" + cantidad + "): " + Encoding.UTF8.GetString((byte[])registros));

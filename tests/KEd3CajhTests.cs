@@ -66,7 +66,7 @@ public class KEd3CajhTests : IDisposable
 
         host.Abort();
         Assert.Equal(0, Ingresar("ana", out _, out error));
-        Assert.Contains("Connection refused", error);
+        Assert.Contains("localhost:" + puerto, error);
     }
 
     [Fact]

@@ -9,7 +9,7 @@ namespace KEd3CajhBD
     [Guid("E12DA7C8-97E7-481B-82CE-860851BACB0D")]
     public interface IKEd3Cajh
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -31,8 +31,8 @@ namespace KEd3CajhBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
 
         private String Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
@@ -44,18 +44,18 @@ namespace KEd3CajhBD
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw (new COMException(g_Txterror));
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            var factory = new ServiceWrapper<ServiceReference.IKEd3CajhWCF>(valueA, valueB);
+            g_host = host;
+            g_port = port;
+            var factory = new ServiceWrapper<ServiceReference.IKEd3CajhWCF>(host, port);
             com = factory.Channel;
         }
 

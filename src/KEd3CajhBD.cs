@@ -61,8 +61,6 @@ namespace KEd3CajhBD
 
         public Object AS_ApplyUpdates(string ProviderName, Object Delta, int MaxErrors, out int ErrorCount, ref Object OwnerData)
         {
-            Object ret2; Object ret3;
-
             try
             {
                 Object ret1 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
@@ -82,7 +80,7 @@ namespace KEd3CajhBD
             catch (CommunicationException ex)
             {
                 InicializaServer();
-                ret2 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                Object ret2 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (ret2 == null)
                 {
                     return System.DBNull.Value;
@@ -95,7 +93,7 @@ namespace KEd3CajhBD
             catch (TimeoutException ex)
             {
                 InicializaServer();
-                ret3 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                Object ret3 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (ret3 == null)
                 {
                     return System.DBNull.Value;
@@ -122,7 +120,7 @@ namespace KEd3CajhBD
                 Params = "";
             }
             Object[] pParams;
-            if (Params is object[] && !(Params is System.DBNull))
+            if (Params is object[])
             {
                 pParams = (Object[])Params;
             }
@@ -131,8 +129,6 @@ namespace KEd3CajhBD
                 pParams = new object[1];
                 pParams[0] = Params;
             }
-
-            object ret2; object ret3;
 
             try
             {
@@ -147,14 +143,14 @@ namespace KEd3CajhBD
             catch (CommunicationException ex)
             {
                 InicializaServer();
-                ret2 = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pParams, ref OwnerData);
+                Object ret2 = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pParams, ref OwnerData);
                 Params = "";
                 return ret2;
             }
             catch (TimeoutException ex)
             {
                 InicializaServer();
-                ret3 = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pParams, ref OwnerData);
+                Object ret3 = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pParams, ref OwnerData);
                 Params = "";
                 return ret3;
             }
@@ -451,8 +447,7 @@ namespace KEd3CajhBD
             try
             {
                 var arrayIn = (object[])pDataIN;
-                var ret = com.GenerarRMT(arrayIn);
-                return ret;
+                return com.GenerarRMT(arrayIn);
             }
             catch (FaultException ex)
             {
@@ -499,15 +494,12 @@ namespace KEd3CajhBD
 
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
-            object[] arrayIn; object[] ArrayOut; int ret1; object[] arrayIn2; object[] ArrayOut2;
-            int ret2; object[] arrayIn3; object[] ArrayOut3; int ret3;
-
             try
             {
-                arrayIn = (object[])pDataIN;
-                ret1 = com.EjecutarSQL(arrayIn, out ArrayOut, out pStError);
-                pDataOUT = ArrayOut;
-                return ret1;
+                var arrayIn = (object[])pDataIN;
+                var ret = com.EjecutarSQL(arrayIn, out object[] arrayOut, out pStError);
+                pDataOUT = arrayOut;
+                return ret;
             }
             catch (FaultException ex)
             {
@@ -516,18 +508,18 @@ namespace KEd3CajhBD
             catch (CommunicationException ex)
             {
                 InicializaServer();
-                arrayIn2 = (object[])pDataIN;
-                ret2 = com.EjecutarSQL(arrayIn2, out ArrayOut2, out pStError);
-                pDataOUT = ArrayOut2;
-                return ret2;
+                var arrayIn = (object[])pDataIN;
+                var ret = com.EjecutarSQL(arrayIn, out object[] arrayOut, out pStError);
+                pDataOUT = arrayOut;
+                return ret;
             }
             catch (TimeoutException ex)
             {
                 InicializaServer();
-                arrayIn3 = (object[])pDataIN;
-                ret3 = com.EjecutarSQL(arrayIn3, out ArrayOut3, out pStError);
-                pDataOUT = ArrayOut3;
-                return ret3;
+                var arrayIn = (object[])pDataIN;
+                var ret = com.EjecutarSQL(arrayIn, out object[] arrayOut, out pStError);
+                pDataOUT = arrayOut;
+                return ret;
             }
             catch (Exception ex)
             {
